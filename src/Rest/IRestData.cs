@@ -1,0 +1,7 @@
+namespace Sync.ATM3
+{
+    public interface IRestData
+    {
+        string Body { get; }
+    }
+}

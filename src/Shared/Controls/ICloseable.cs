@@ -1,0 +1,9 @@
+using System;
+
+namespace FTM.Shared.Controls
+{
+    public interface ICloseable
+    {
+        event EventHandler<bool> CloseRequest;
+    }
+}

@@ -1,0 +1,9 @@
+namespace FTM.Shared.Services
+{
+    public interface ISyncErrorLogManager
+    {
+        void PrepareSyncErrorLogReport();
+
+        void CloseSyncErrorLogReport();
+    }
+}

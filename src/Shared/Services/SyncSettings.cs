@@ -1,0 +1,7 @@
+namespace FTM.Shared.Services
+{
+    public class SyncSettings
+    {
+        public string SyncErrorLogID { get; set; }
+    }
+}
