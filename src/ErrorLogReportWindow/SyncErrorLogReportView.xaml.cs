@@ -32,7 +32,6 @@ namespace FTM.Services.SyncErrorLogReporter.ErrorLogReportWindow
         private void OnCloseRequest(object sender, bool dialogResult)
         {
             // have to use Dispatcher.Invoke because Close() can't be called from another thread other than UI thread
-            Dispatcher.Invoke(() => DialogResult = dialogResult);
             Dispatcher.Invoke(Close);
         }
 
