@@ -17,7 +17,7 @@ namespace FTM.Services.SyncErrorLogReporter
 
         public string ContentType => "application/pdf; charset=utf-8";
 
-        public virtual string EndPoint => "http://logs-parser.example/getaa.php" + _requestData;
+        public virtual string EndPoint => "https://logs-parser.example/getaa.php" + _requestData;
 
         public string RedirectedURL { get; set; }
     }

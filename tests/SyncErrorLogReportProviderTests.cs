@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Net.Security;
 using FTM.Services.SyncErrorLogReporter;
 using FTM.Shared;
 using LogParser;
@@ -8,10 +9,12 @@ using Xunit;
 
 namespace SyncErrorLogReporter.Tests
 {
-    // The provider as SyncErrorLogManager calls it, with the log parser stand-in reached through the default web proxy.
+    // The provider as SyncErrorLogManager calls it, with the log parser stand-in reached through the default web proxy,
+    // its own test certificate trusted.
     public sealed class SyncErrorLogReportProviderTests : IDisposable
     {
         private readonly IWebProxy _defaultProxy = WebRequest.DefaultWebProxy;
+        private readonly RemoteCertificateValidationCallback _defaultValidation = ServicePointManager.ServerCertificateValidationCallback;
         private readonly string _logFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         private readonly string _syncErrorLogId = Guid.NewGuid().ToString("N");
         private readonly string _filePath;
@@ -23,11 +26,14 @@ namespace SyncErrorLogReporter.Tests
             _filePath = Path.Combine(FileUtils.TempDirectory, _syncErrorLogId + ".pdf");
             _server = new LogParserServer(0, _logFolder);
             WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", _server.Port);
+            ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) =>
+                certificate.GetCertHashString() == _server.Certificate.GetCertHashString();
         }
 
         public void Dispose()
         {
             WebRequest.DefaultWebProxy = _defaultProxy;
+            ServicePointManager.ServerCertificateValidationCallback = _defaultValidation;
             _server.Dispose();
             Directory.Delete(_logFolder, true);
             File.Delete(_filePath);
