@@ -49,7 +49,7 @@ namespace FTM.Services.SyncErrorLogReporter
 			lock (_lock)
 			{
 				_checkErrorLogTimer?.Dispose();
-				_checkErrorLogTimer = new Timer(OnTimerTick, TimerType.Request, TimeSpan.FromSeconds(RequestIterval), System.Threading.Timeout.InfiniteTimeSpan);
+				_checkErrorLogTimer = new Timer(OnTimerTick, TimerType.Request, TimeSpan.FromSeconds(RequestIterval), TimeSpan.FromMinutes(RegularIterval));
 			}
         }
 

@@ -59,10 +59,7 @@ namespace FTM.Services.SyncErrorLogReporter.ErrorLogReportWindow
                 {
                     _imagePath = value;
                     ImageReport = GetBitmapFromPdf(PdfRenderFlags.None);
-                    if (ImageReport != null)
-                    {
-                        RaisePropertyChanged(nameof(ImageReport));
-                    }
+                    RaisePropertyChanged(nameof(ImageReport));
                 }
             }
         }
@@ -132,6 +129,11 @@ namespace FTM.Services.SyncErrorLogReporter.ErrorLogReportWindow
 
         private void Print()
         {
+            if (ImageReport == null)
+            {
+                return;
+            }
+
             var printDialog = new PrintDialog();
             var result = printDialog.ShowDialog();
 
