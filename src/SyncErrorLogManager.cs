@@ -15,8 +15,8 @@ namespace FTM.Services.SyncErrorLogReporter
             Request = 2
         }
 
-        private const int RegularIterval = 1;
-		    private const int RequestIterval = 10;
+        private const int RegularInterval = 1;
+		    private const int RequestInterval = 10;
 
         private Timer _checkErrorLogTimer;
         private readonly ISyncService _syncService;
@@ -34,7 +34,7 @@ namespace FTM.Services.SyncErrorLogReporter
 
             lock (_lock)
 			{
-				_checkErrorLogTimer = new Timer(OnTimerTick, TimerType.Regular, TimeSpan.Zero, TimeSpan.FromMinutes(RegularIterval));
+				_checkErrorLogTimer = new Timer(OnTimerTick, TimerType.Regular, TimeSpan.Zero, TimeSpan.FromMinutes(RegularInterval));
 			}
         }
 
@@ -49,7 +49,7 @@ namespace FTM.Services.SyncErrorLogReporter
 			lock (_lock)
 			{
 				_checkErrorLogTimer?.Dispose();
-				_checkErrorLogTimer = new Timer(OnTimerTick, TimerType.Request, TimeSpan.FromSeconds(RequestIterval), TimeSpan.FromMinutes(RegularIterval));
+				_checkErrorLogTimer = new Timer(OnTimerTick, TimerType.Request, TimeSpan.FromSeconds(RequestInterval), TimeSpan.FromMinutes(RegularInterval));
 			}
         }
 
@@ -78,7 +78,7 @@ namespace FTM.Services.SyncErrorLogReporter
 					if ((TimerType)state == TimerType.Request)
 					{
 						_checkErrorLogTimer?.Dispose();
-						_checkErrorLogTimer = new Timer(OnTimerTick, TimerType.Regular, TimeSpan.FromMinutes(RegularIterval), TimeSpan.FromMinutes(RegularIterval));
+						_checkErrorLogTimer = new Timer(OnTimerTick, TimerType.Regular, TimeSpan.FromMinutes(RegularInterval), TimeSpan.FromMinutes(RegularInterval));
 					}
 				}
 				finally
